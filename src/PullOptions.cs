@@ -13,7 +13,7 @@ public class PullOptions : MonoBehaviour {
 	public Camera raycastCam;
 	public Collider col;
 
-	public SelectTheme selectTheme;
+	public NextAnimation selectTheme;
 
 	bool opening = false;
 	bool closing = false;
