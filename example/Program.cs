@@ -24,7 +24,7 @@ static class Program {
 				Console.WriteLine(usage);
 			}
 			// The end of the "Disappear" clip destroys the message, as its animation event would.
-			foreach (var frame in Object.FindObjectsOfType<MessageFrame>().Where(frame => frame != Scene.Shown())) {
+			foreach (var frame in Object.FindObjectsOfType<MessageFrame>().Where(frame => frame.GetComponent<Animator>().state == "Disappear")) {
 				frame.Destroy();
 			}
 			Show();

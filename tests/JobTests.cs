@@ -119,9 +119,9 @@ public class JobTests {
 		Launch();
 		Scene.Make("FPS").AddComponent<FPSDisplay>();
 		for (int i = 0; i < 300; i++) {
-			Host.Frame(0.02f);
+			Host.Frame(i % 2 == 0 ? 0.01f : 0.03f);
 		}
-		Assert.Equal(new[] { "20.0 ms (50 fps)" }, GUI.drawn);
+		Assert.Equal(new[] { "20.5 ms (49 fps)" }, GUI.drawn);
 	}
 
 	static float LowestX(PullOptions panel, float seconds) {
