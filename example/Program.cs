@@ -14,7 +14,7 @@ static class Program {
 	static void Main() {
 		Scene.Build();
 		Console.WriteLine(usage);
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Show();
 		for (string line; (line = Console.ReadLine()) != null;) {
 			var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -35,12 +35,11 @@ static class Program {
 		switch (words.FirstOrDefault()) {
 		case "down": case "move": case "up":
 			var phase = words[0] == "down" ? TouchPhase.Began : words[0] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
-			Input.touches.Add(new Touch { position = new Vector2(float.Parse(words[1]), float.Parse(words[2])), phase = phase });
-			Host.Frame(1f / 60f);
+			Scene.Touch(float.Parse(words[1]), float.Parse(words[2]), phase);
 			break;
 		case "escape":
 			Input.keysDown.Add(KeyCode.Escape);
-			Host.Frame(1f / 60f);
+			Host.Frame();
 			break;
 		case "accept": case "decline":
 			if (Scene.Shown() == null) {

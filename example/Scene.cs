@@ -62,11 +62,19 @@ public static class Scene {
 	}
 
 	/// <summary>
+	/// A touch at x y in the next frame.
+	/// </summary>
+	public static void Touch(float x, float y, TouchPhase phase) {
+		Input.touches.Add(new Touch { position = new Vector2(x, y), phase = phase });
+		Host.Frame();
+	}
+
+	/// <summary>
 	/// Presses a button of the open message in the next frame, as its UI button would: Yes accepts, No and OK close.
 	/// </summary>
 	public static void Press(bool accept) {
 		var message = Shown();
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		if (accept && message.doubleButton.activeSelf) {
 			message.AcceptButtonClick();
 		} else {

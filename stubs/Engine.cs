@@ -310,7 +310,7 @@ namespace UnityEngine {
 		/// <summary>
 		/// One frame: posted answers; Awake, then Start, of what was added since; Update; the invokes that are due; OnGUI.
 		/// </summary>
-		public static void Frame(float seconds) {
+		public static void Frame(float seconds = 1f / 60f) {
 			Time.deltaTime = seconds;
 			Time.time += seconds;
 			var due = posted;
@@ -339,7 +339,7 @@ namespace UnityEngine {
 		// Frames of 1/60 s until the seconds have passed.
 		public static void Wait(float seconds) {
 			for (int i = (int)Math.Round(seconds * 60f); i > 0; i--) {
-				Frame(1f / 60f);
+				Frame();
 			}
 		}
 

@@ -19,14 +19,9 @@ public class JobTests {
 		Scene.Camera();
 	}
 
-	static void Touch(float x, float y, TouchPhase phase) {
-		Input.touches.Add(new Touch { position = new Vector2(x, y), phase = phase });
-		Host.Frame(1f / 60f);
-	}
-
 	static void Tap(float x, float y) {
-		Touch(x, y, TouchPhase.Began);
-		Touch(x, y, TouchPhase.Ended);
+		Scene.Touch(x, y, TouchPhase.Began);
+		Scene.Touch(x, y, TouchPhase.Ended);
 	}
 
 	class Answer : OnClickable {
@@ -43,10 +38,10 @@ public class JobTests {
 		int presses = 0;
 		var button = Scene.TouchButton("Button", 100f, 100f, () => presses++);
 		var image = button.GetComponent<Image>();
-		Host.Frame(1f / 60f);
-		Touch(100f, 100f, TouchPhase.Began);
+		Host.Frame();
+		Scene.Touch(100f, 100f, TouchPhase.Began);
 		Assert.Equal(0.5f, image.color.a);
-		Touch(100f, 100f, TouchPhase.Ended);
+		Scene.Touch(100f, 100f, TouchPhase.Ended);
 		Assert.Equal((1f, 1, true), (image.color.a, presses, button.buttonSound.isPlaying));
 		Tap(100f, 100f);
 		Assert.Equal(1, presses);
@@ -60,15 +55,15 @@ public class JobTests {
 		Launch();
 		int presses = 0;
 		var button = Scene.TouchButton("Button", 100f, 100f, () => presses++);
-		Host.Frame(1f / 60f);
-		Touch(100f, 100f, TouchPhase.Began);
-		Touch(400f, 400f, TouchPhase.Moved);
+		Host.Frame();
+		Scene.Touch(100f, 100f, TouchPhase.Began);
+		Scene.Touch(400f, 400f, TouchPhase.Moved);
 		Assert.Equal(1f, button.GetComponent<Image>().color.a);
-		Touch(100f, 100f, TouchPhase.Ended);
+		Scene.Touch(100f, 100f, TouchPhase.Ended);
 		MessageSystem.showing = true;
-		Touch(100f, 100f, TouchPhase.Began);
+		Scene.Touch(100f, 100f, TouchPhase.Began);
 		Assert.Equal(1f, button.GetComponent<Image>().color.a);
-		Touch(100f, 100f, TouchPhase.Ended);
+		Scene.Touch(100f, 100f, TouchPhase.Ended);
 		Assert.Equal(0, presses);
 	}
 
@@ -76,7 +71,7 @@ public class JobTests {
 	public void MessageShowsOneAtATimeHandsItsInputToTheDelegateAndStartsFromThePrefab() {
 		Launch();
 		Scene.Messages();
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		var answer = new Answer();
 		var first = MessageSystem.Create().SetTitle("Name").SetDouble().SetInput().SetOnClickDelegate(answer);
 		Assert.Null(MessageSystem.Create());
@@ -86,9 +81,9 @@ public class JobTests {
 
 		var second = MessageSystem.Create();
 		Assert.Equal(("Title", "Yes", false), (second.title.text, second.acceptButtonText.text, second.inputBackground.activeSelf));
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Input.keysDown.Add(KeyCode.Escape);
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Assert.Equal((false, "Disappear"), (MessageSystem.showing, second.GetComponent<Animator>().state));
 	}
 
@@ -127,7 +122,7 @@ public class JobTests {
 	static float LowestX(PullOptions panel, float seconds) {
 		float lowest = float.MaxValue;
 		for (int i = (int)(seconds * 60f); i > 0; i--) {
-			Host.Frame(1f / 60f);
+			Host.Frame();
 			lowest = Math.Min(lowest, panel.transform.localPosition.x);
 		}
 		return lowest;
@@ -140,10 +135,10 @@ public class JobTests {
 		Assert.Equal(-130f, LowestX(panel, 2.9f));
 		Assert.True(LowestX(panel, 0.5f) < -130f);
 		Host.Wait(1f);
-		Touch(10f, 480f, TouchPhase.Began);
-		Touch(320f, 480f, TouchPhase.Moved);
+		Scene.Touch(10f, 480f, TouchPhase.Began);
+		Scene.Touch(320f, 480f, TouchPhase.Moved);
 		Assert.Equal(10f, panel.transform.localPosition.x);
-		Touch(320f, 480f, TouchPhase.Ended);
+		Scene.Touch(320f, 480f, TouchPhase.Ended);
 		Host.Wait(1f);
 		Assert.Equal((150f, false), (panel.transform.localPosition.x, panel.closedLast));
 		Assert.Equal(150f, LowestX(panel, 4f));
@@ -154,9 +149,9 @@ public class JobTests {
 		Assert.True(LowestX(panel, 3.5f) < -130f);
 
 		Host.Wait(1f);
-		Touch(10f, 480f, TouchPhase.Began);
+		Scene.Touch(10f, 480f, TouchPhase.Began);
 		Host.Wait(0.2f);
-		Touch(40f, 480f, TouchPhase.Ended);
+		Scene.Touch(40f, 480f, TouchPhase.Ended);
 		Host.Wait(1f);
 		Assert.Equal(-130f, panel.transform.localPosition.x);
 		Tap(10f, 480f);
@@ -179,7 +174,7 @@ public class JobTests {
 		Assert.Equal("Remove Ads", Scene.Shown().title.text);
 		Assert.Contains("once-off payment.", Scene.Shown().bodyText.text);
 		Scene.Press(true);
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Assert.Equal("Whoops", Scene.Shown().title.text);
 		Assert.Contains("PaymentDeclined", Scene.Shown().bodyText.text);
 		Assert.True(shop.scaleWorld.adBanner.activeSelf);
@@ -196,7 +191,7 @@ public class JobTests {
 		Tap(100f, 100f);
 		Assert.Contains("once-off payment of:\n$0.99\n", Scene.Shown().bodyText.text);
 		Scene.Press(true);
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Assert.Equal(("Thank you", false), (Scene.Shown().title.text, shop.scaleWorld.adBanner.activeSelf));
 	}
 
@@ -225,12 +220,12 @@ public class JobTests {
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		Host.Wait(0.3f);
 		Tap(100f, 100f);
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Assert.Null(Scene.Shown());
 		Application.platform = RuntimePlatform.IPhonePlayer;
 		Host.Wait(1f);
 		Tap(100f, 100f);
-		Host.Frame(1f / 60f);
+		Host.Frame();
 		Assert.Equal("Thank you", Scene.Shown().title.text);
 	}
 }
