@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 static class Program {
 
-	const string usage = "down|move|up X Y (a touch) | escape | accept | decline (the message's buttons) | wait SECONDS"
+	const string usage = "down|move|up X Y [FINGER] (a touch) | escape | accept | decline (the message's buttons) | wait SECONDS"
 		+ " | internet on|off | platform IPhonePlayer|OSXPlayer|LinuxPlayer|...";
 
 	static Dictionary<string, string> shown = new Dictionary<string, string>();
@@ -35,7 +35,7 @@ static class Program {
 		switch (words.FirstOrDefault()) {
 		case "down": case "move": case "up":
 			var phase = words[0] == "down" ? TouchPhase.Began : words[0] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
-			Scene.Touch(float.Parse(words[1]), float.Parse(words[2]), phase);
+			Scene.Touch(float.Parse(words[1]), float.Parse(words[2]), phase, words.Length > 3 ? int.Parse(words[3]) : 0);
 			break;
 		case "escape":
 			Input.keysDown.Add(KeyCode.Escape);

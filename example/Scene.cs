@@ -62,10 +62,16 @@ public static class Scene {
 	}
 
 	/// <summary>
-	/// A touch at x y in the next frame.
+	/// The finger's touch at x y in the next frame.
 	/// </summary>
-	public static void Touch(float x, float y, TouchPhase phase) {
-		Input.touches.Add(new Touch { position = new Vector2(x, y), phase = phase });
+	public static void Touch(float x, float y, TouchPhase phase, int finger = 0) {
+		var touch = new Touch { fingerId = finger, position = new Vector2(x, y), phase = phase };
+		int index = Input.touches.FindIndex(held => held.fingerId == finger);
+		if (index < 0) {
+			Input.touches.Add(touch);
+		} else {
+			Input.touches[index] = touch;
+		}
 		Host.Frame();
 	}
 

@@ -55,10 +55,10 @@ public class Button : MonoBehaviour {
 						} else {
 							image.color = new Color(image.color.r, image.color.g, image.color.b, normalAlpha * 0.5f);
 						}
-						finger = i;
+						finger = touch.fingerId;
 					} else if (touch.phase == TouchPhase.Ended) {
 						// A release fires only if the same touch began over the button.
-						if (!holding || i != finger) {
+						if (!holding || touch.fingerId != finger) {
 							continue;
 						}
 						holding = false;
@@ -78,7 +78,7 @@ public class Button : MonoBehaviour {
 					}
 				} else {
 					// Moving the tracked touch off the collider cancels the press without firing.
-					if (i != finger) {
+					if (touch.fingerId != finger) {
 						continue;
 					}
 					finger = -1;

@@ -210,16 +210,17 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum TouchPhase { Began, Moved, Ended }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public enum KeyCode { Escape }
 
 	public struct Touch {
+		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
 
-	// The host fills touches and keysDown for the next frame only.
+	// The host fills touches and keysDown for the next frame; a finger stays listed, Stationary, until it has Ended.
 	public static class Input {
 		public static List<Touch> touches = new List<Touch>();
 		public static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
@@ -332,7 +333,7 @@ namespace UnityEngine {
 			}
 			GUI.drawn.Clear();
 			Send("OnGUI", behaviour => behaviour.enabled && behaviour.started);
-			Input.touches.Clear();
+			Input.touches = Input.touches.Where(touch => touch.phase != TouchPhase.Ended).Select(touch => { touch.phase = TouchPhase.Stationary; return touch; }).ToList();
 			Input.keysDown.Clear();
 		}
 

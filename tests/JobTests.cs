@@ -48,6 +48,13 @@ public class JobTests {
 		Host.Wait(1f);
 		Tap(100f, 100f);
 		Assert.Equal(2, presses);
+		// A second finger holds the button while the first lifts.
+		Host.Wait(1f);
+		Scene.Touch(400f, 400f, TouchPhase.Began, 1);
+		Scene.Touch(100f, 100f, TouchPhase.Began, 2);
+		Scene.Touch(400f, 400f, TouchPhase.Ended, 1);
+		Scene.Touch(100f, 100f, TouchPhase.Ended, 2);
+		Assert.Equal(3, presses);
 	}
 
 	[Fact]
