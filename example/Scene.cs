@@ -92,10 +92,9 @@ public static class Scene {
 		var g = Make(name, null, x, y);
 		g.AddComponent<Image>();
 		g.AddComponent<Collider>().size = new Vector3(200f, 80f, 1f);
-		g.AddComponent<AudioSource>();
 		var button = g.AddComponent<Button>();
 		button.raycastCam = cam;
-		button.buttonSound = g.GetComponent<AudioSource>();
+		button.buttonSound = g.AddComponent<AudioSource>();
 		button.unityEvent = new UnityEvent();
 		button.unityEvent.AddListener(onPress);
 		return button;
